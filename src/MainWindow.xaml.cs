@@ -95,7 +95,7 @@ namespace SXController
         {
             BlinkAnimStop();
 
-            if (name == KeyDownMapName.None)
+            if (name == KeyDownMapName.Default)
             {
                 return;
             }
