@@ -12,8 +12,8 @@ namespace CameraStandIn
     public class Camera
     {
         private readonly HttpListener _listener = new HttpListener();
-        private readonly string _userName;
-        private readonly string _password;
+        // The Authorization header that HTTP Basic sends for the camera's account.
+        private readonly string _authorization;
 
         /// <summary>
         /// The values the program has set, by name without "Set" (e.g. "BLC").
@@ -22,8 +22,7 @@ namespace CameraStandIn
 
         public Camera(int port, string userName, string password)
         {
-            _userName = userName;
-            _password = password;
+            _authorization = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(userName + ":" + password));
             _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         }
 
@@ -51,8 +50,7 @@ namespace CameraStandIn
                 {
                     return;
                 }
-                string basic = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(_userName + ":" + _password));
-                if (context.Request.Headers["Authorization"] != basic)
+                if (context.Request.Headers["Authorization"] != _authorization)
                 {
                     context.Response.StatusCode = 401;
                     context.Response.AddHeader("WWW-Authenticate", "Basic realm=\"camera\"");
