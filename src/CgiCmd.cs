@@ -69,7 +69,8 @@ namespace SXController
             HttpReqUtil.Password = password;
             HttpReqUtil.IPEndPoint = endPoint;
             // Login is checked by sending a zoom speed command with argument 1, and only HTTP 200
-            // sets IsLogin. Any other status is only logged, so the caller gets no error.
+            // sets IsLogin. An error status such as 401 throws from GetStatusCode for the caller
+            // to report; any other status is only logged.
             var status = HttpReqUtil.GetStatusCode(string.Format(UrlSetZoomSpeedEx, 1), "GET");
             if (status == System.Net.HttpStatusCode.OK)
             {

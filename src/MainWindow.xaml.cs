@@ -28,6 +28,8 @@ namespace SXController
         private Dictionary<int, string> _keyMapDefault;
         private bool _isKeyUp = true;
         private bool _enableSelectLogin = true;
+        private Task _keyDownTask = Task.CompletedTask;
+        private int _loginCount;
         private Storyboard _sbBlinkAnim;
         #endregion
 
@@ -203,9 +205,10 @@ namespace SXController
                 // default(CameraCommand), so whichever enum member is zero is what runs.
                 Enum.TryParse<CameraCommand>(_keyMap[keyCode], out cmd);
 
-                // The camera call runs on the thread pool so the UI stays responsive. The lines
-                // after the await continue on the dispatcher thread.
-                await Task.Run(() =>
+                // The camera call runs on the thread pool so the UI stays responsive. Key-up waits
+                // for it before sending the stop. The lines after the await continue on the
+                // dispatcher thread.
+                await (_keyDownTask = Task.Run(() =>
                 {
                     switch (cmd)
                     {
@@ -336,7 +339,7 @@ namespace SXController
                         default:
                             break;
                     }
-                });
+                }));
 
                 // レコード内にもキーマップが設定されていない場合、デフォルトのキーマップに戻す
                 if (isChageKeyMap == false)
@@ -385,13 +388,15 @@ namespace SXController
         }
 
         /// <summary>
-        /// Runs the stop command mapped to the released key. Keys with no KeyUpMap entry are
-        /// ignored. Polling restarts either way, because key-down stopped it.
+        /// Runs the stop command mapped to the released key, once the key-down's command has been
+        /// sent, so the stop can't reach the camera before the start. Keys with no KeyUpMap entry
+        /// are ignored. Polling restarts either way, because key-down stopped it.
         /// </summary>
         private void KeyUpCommandExecute(int keyCode)
         {
             try
             {
+                _keyDownTask.Wait();
                 CameraCommand cmd;
                 // As with key-down, an unparsed value leaves cmd at the zero member of the enum.
                 // Only the three stop commands act here.
@@ -456,10 +461,11 @@ namespace SXController
         /// <summary>
         /// Fire and forget. The camera reads run on the thread pool and the labels are written back
         /// through Dispatcher.Invoke. Overlapping calls can finish out of order, and the last one
-        /// to finish wins.
+        /// to finish wins. A read begun before a login is dropped.
         /// </summary>
         private void UpdateSetting()
         {
+            int loginCount = _loginCount;
             Task.Run(() =>
             {
                 // Command
@@ -475,6 +481,10 @@ namespace SXController
 
                 Dispatcher.Invoke(() =>
                 {
+                    if (loginCount != _loginCount)
+                    {
+                        return;
+                    }
                     _lblAFMode.Content = TarnsErrorString(afValue);
                     _lbBacklight.Content = TarnsErrorString(blValue);
                     _lbHeatHaze.Content = TarnsErrorString(hhValue);
@@ -617,6 +627,7 @@ namespace SXController
         {
             try
             {
+                _loginCount++;
                 _cgi.Logout();
 
                 // ログイン状態に依らず、Camera情報はリセット
