@@ -16,8 +16,7 @@ namespace SXController
 
         protected override void OnStartup(StartupEventArgs e)
         {
-            AppDomain currentDomain = AppDomain.CurrentDomain;
-            currentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
+            AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
 
             bool isCreated = false;
             // A named semaphore is visible to every process on the machine, so isCreated is false
