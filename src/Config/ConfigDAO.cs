@@ -17,15 +17,15 @@ namespace SXController.Config {
         public const string ConfigFileName = @"config.json";
 
         public static ConfigData Deserialize() {
-            ConfigData ConfigData = null;
+            ConfigData configData = null;
             string configFilePath = GetConfigFilePath();
             if (File.Exists(configFilePath)) {
                 // JSON設定
                 try {
                     // ファイル読込
-                    ConfigData = JsonSerializer.Deserialize<ConfigData>(File.ReadAllText(configFilePath), (JsonSerializerOptions)null);
+                    configData = JsonSerializer.Deserialize<ConfigData>(File.ReadAllText(configFilePath));
                     // 暗号化してないアカウント情報の取得
-                    foreach (CameraData cameraData in ConfigData.CameraList) {
+                    foreach (CameraData cameraData in configData.CameraList) {
                         cameraData.UserName = CryptString.Decrypt(cameraData.EncryptUserName, keyString);
                         cameraData.Password = CryptString.Decrypt(cameraData.EncryptPassword, keyString);
                     }
@@ -35,11 +35,11 @@ namespace SXController.Config {
                     return null;
                 }
             } else {
-                ConfigData = CreateConfig();
-                Serialize(ConfigData);
+                configData = CreateConfig();
+                Serialize(configData);
             }
-            CreateKeyUpMap(ConfigData);
-            return ConfigData;
+            CreateKeyUpMap(configData);
+            return configData;
         }
 
         public static void Serialize(ConfigData cfg) {
