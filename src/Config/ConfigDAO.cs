@@ -171,8 +171,8 @@ namespace SXController.Config {
             config.KeyUpMap.Add(zoomIn.Key, Config.CameraCommand.StopZoom.ToString());
             var zoomOut = KeyDownMap0.First(c => c.Value == Config.CameraCommand.ZoomOut.ToString());
             config.KeyUpMap.Add(zoomOut.Key, Config.CameraCommand.StopZoom.ToString());
-            var foucusFar = KeyDownMap0.First(c => c.Value == Config.CameraCommand.FocusFar.ToString());
-            config.KeyUpMap.Add(foucusFar.Key, Config.CameraCommand.StopFocus.ToString());
+            var focusFar = KeyDownMap0.First(c => c.Value == Config.CameraCommand.FocusFar.ToString());
+            config.KeyUpMap.Add(focusFar.Key, Config.CameraCommand.StopFocus.ToString());
             var focusNear = KeyDownMap0.First(c => c.Value == Config.CameraCommand.FocusNear.ToString());
             config.KeyUpMap.Add(focusNear.Key, Config.CameraCommand.StopFocus.ToString());
         }
