@@ -10,8 +10,6 @@ namespace SXController.Config {
     public class CryptString {
         // パスフレーズからIVとKeyを生成する
         private static (byte[] Key, byte[] IV) GenerateKey(string passPhrase, int keySize, int blockSize) {
-            byte[] passphraseBytes = System.Text.Encoding.UTF8.GetBytes(passPhrase);
-
             byte[] saltBytes = System.Text.Encoding.UTF8.GetBytes("SXController.Config");
 
             // PBKDF2でハッシュ値を作り、AESのKeyの長さとIVの長さに分けて返す
