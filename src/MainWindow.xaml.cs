@@ -152,7 +152,7 @@ namespace SXController
         /// map 0, the default. A key with no entry in KeyDownMap also falls back to map 0. The
         /// blink target always follows the map that ends up active.
         /// </summary>
-        private bool ChangeKeyUpMapAndAnimation(int keyCode)
+        private bool ChangeKeyDownMapAndAnimation(int keyCode)
         {
             int keyMapCode = keyCode;
 
@@ -198,7 +198,7 @@ namespace SXController
                 // _keyMap first. For example, if key 65 selects a map that maps 65 to a command,
                 // that command runs in the same press. If the new map has no entry for the key,
                 // the lookup throws and the catch at the end swallows it.
-                bool isChageKeyMap = ChangeKeyUpMapAndAnimation(keyCode);
+                bool isChangeKeyMap = ChangeKeyDownMapAndAnimation(keyCode);
 
                 CameraCommand cmd;
                 // The return value is ignored. An unknown string leaves cmd at
@@ -342,9 +342,9 @@ namespace SXController
                 }));
 
                 // レコード内にもキーマップが設定されていない場合、デフォルトのキーマップに戻す
-                if (isChageKeyMap == false)
+                if (isChangeKeyMap == false)
                 {
-                    ChangeKeyUpMapAndAnimation(0);
+                    ChangeKeyDownMapAndAnimation(0);
                 }
 
                 // Pan, tilt, zoom and focus start continuous motion and are stopped on key-up, so
