@@ -485,14 +485,14 @@ namespace SXController
                     {
                         return;
                     }
-                    _lblAFMode.Content = TarnsErrorString(afValue);
-                    _lbBacklight.Content = TarnsErrorString(blValue);
-                    _lbHeatHaze.Content = TarnsErrorString(hhValue);
-                    _lbDefog.Content = TarnsErrorString(dfValue);
-                    _lbNoizeReduction.Content = TarnsErrorString(ndValue);
-                    _lbWDR.Content = TarnsErrorString(drValue);
-                    _lbIS.Content = TarnsErrorString(isValue);
-                    _lbOpticalFilter.Content = TarnsErrorString(ofValue);
+                    _lblAFMode.Content = TransErrorString(afValue);
+                    _lbBacklight.Content = TransErrorString(blValue);
+                    _lbHeatHaze.Content = TransErrorString(hhValue);
+                    _lbDefog.Content = TransErrorString(dfValue);
+                    _lbNoizeReduction.Content = TransErrorString(ndValue);
+                    _lbWDR.Content = TransErrorString(drValue);
+                    _lbIS.Content = TransErrorString(isValue);
+                    _lbOpticalFilter.Content = TransErrorString(ofValue);
                     // Zero or negative speeds are not shown, so the slider keeps its current
                     // value. ResetSetting sets it to 0 when there is no connection.
                     if (ptSpeedValue > 0)
@@ -507,7 +507,7 @@ namespace SXController
         /// Maps an empty reply to "---", the same marker ResetSetting uses for a missing
         /// connection. Null and any other text pass through unchanged.
         /// </summary>
-        private string TarnsErrorString(string res)
+        private string TransErrorString(string res)
         {
             if (res == string.Empty)
             {
