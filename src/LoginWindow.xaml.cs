@@ -49,7 +49,6 @@ namespace SXController
                 if (CameraList.Count >= CameraListCountMax) { return false; }
                 return true;
             }
-            private set { }
         }
 
         /// <summary>
